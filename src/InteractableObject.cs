@@ -1,6 +1,5 @@
 using Unity.Netcode;
 using UnityEngine;
-using UnityEngine.Rendering;
 
 [RequireComponent(typeof(NetworkObject))]
 public class InteractableObject : NetworkBehaviour, IInteractable
