@@ -22,12 +22,10 @@ public class TreeSpawner : NetworkBehaviour
 
     private void SpawnTrees()
     {
-        // Every pass places one of each prefab at the same two fixed points, so treeCount pairs
-        // share those points.
         for (int i = 0; i < treeCount; i++)
         {
-            Vector3 spawnPosition = new Vector3(1, 1, 0);
-            Vector3 spawnPositionTwo = new Vector3(-1, -1, 0);
+            Vector3 spawnPosition = transform.position + new Vector3(Random.Range(-spawnArea.x / 2, spawnArea.x / 2), Random.Range(-spawnArea.y / 2, spawnArea.y / 2), 0);
+            Vector3 spawnPositionTwo = transform.position + new Vector3(Random.Range(-spawnArea.x / 2, spawnArea.x / 2), Random.Range(-spawnArea.y / 2, spawnArea.y / 2), 0);
             GameObject treeInstance = Instantiate(treePrefab, spawnPosition, Quaternion.identity);
             GameObject tree2Instance = Instantiate(tree2Prefab, spawnPositionTwo, Quaternion.identity);
             // Each prefab needs a NetworkObject component and must be registered as a network
