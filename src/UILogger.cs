@@ -45,8 +45,8 @@ public class UILogger : MonoBehaviour
         }
 
         // Limit number of lines
-        string[] lines = logBuilder.ToString().Split('\n');
-        // Only the newest maxLines pieces are rebuilt into the buffer; older ones are dropped.
+        string[] lines = logBuilder.ToString().Split('\n', System.StringSplitOptions.RemoveEmptyEntries);
+        // Only the newest maxLines lines are rebuilt into the buffer; older ones are dropped.
         if (lines.Length > maxLines)
         {
             logBuilder.Clear();
