@@ -29,6 +29,7 @@ public class PlayerSetting : MonoBehaviour
         PlayerPrefs.SetInt("MoveLeft", (int)MoveLeft);
         PlayerPrefs.SetInt("MoveRight", (int)MoveRight);
         PlayerPrefs.SetInt("MouseInteract", (int)MouseInteract);
+        PlayerPrefs.SetInt("ToggleInventory", (int)ToggleInventory);
         PlayerPrefs.Save();
     }
 
