@@ -64,6 +64,10 @@ public class InteractableObject : NetworkBehaviour, IInteractable
     private void ApplyDamage(float amount)
     {
         currentHp -= amount;
+        if (visual != null)
+        {
+            visual.UpdateVisual(Mathf.CeilToInt(currentHp), objectData.maxHitPoints);
+        }
 
         if (currentHp <= 0)
         {
