@@ -81,17 +81,17 @@ public class InventorySlot : MonoBehaviour, IDropHandler, IPointerClickHandler
             InventoryItem item = eventData.pointerDrag.GetComponent<InventoryItem>();
             if (item != null)
             {
+                // Clear data from old slot first: it may be this slot
+                InventoryManager.slotOfDraggedItem.slotData.itemData = null;
+                InventoryManager.slotOfDraggedItem.slotData.quantity = 0;
+                InventoryManager.slotOfDraggedItem = null;
+
                 // Update slot data
                 slotData.itemData = item.item;
                 slotData.quantity = item.quantity;
 
                 // Update item parent
                 item.parentAfterDrag = transform;
-
-                // Clear data from old slot
-                InventoryManager.slotOfDraggedItem.slotData.itemData = null;
-                InventoryManager.slotOfDraggedItem.slotData.quantity = 0;
-                InventoryManager.slotOfDraggedItem = null;
             }
             else
             {
