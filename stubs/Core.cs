@@ -195,7 +195,6 @@ namespace UnityEngine
         internal GameObject go;
         public GameObject gameObject => go;
         public Transform transform => go.transform;
-        public string tag => go.tag;
 
         public T GetComponent<T>() => go.GetComponent<T>();
         public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>();
@@ -249,7 +248,7 @@ namespace UnityEngine
         Vector3 Origin => parentTransform == null || GetComponent<Canvas>() != null ? Vector3.zero : parentTransform.position;
 
         public Vector3 position { get => Origin + local; set => local = value - Origin; }
-        public Transform parent { get => parentTransform; set => SetParent(value); }
+        public Transform parent => parentTransform;
         public Transform root => parentTransform == null ? this : parentTransform.root;
         public int childCount => children.Count;
 
