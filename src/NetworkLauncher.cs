@@ -50,7 +50,8 @@ public class NetworkLauncher : MonoBehaviour
             // Skipped when already listening, so a second start is not attempted.
             if (!NetworkManager.Singleton.IsListening)
             {
-                NetworkManager.Singleton.StartHost();
+                if (!NetworkManager.Singleton.StartHost())
+                    throw new Exception("the transport could not listen on port " + port);
                 SetStatus("Started as Host on port " + port);
             }
         }

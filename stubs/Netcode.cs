@@ -56,12 +56,13 @@ namespace Unity.Netcode
             if (Singleton == this) Singleton = null;
         }
 
-        /// <summary>Listens on the transport's address and port (port 0 picks a free one).</summary>
+        /// <summary>Listens on the transport's address and port (port 0 picks a free one); false when it cannot.</summary>
         public bool StartHost()
         {
             var data = GetComponent<UnityTransport>().ConnectionData;
             listener = new TcpListener(IPAddress.Parse(data.Address), data.Port);
-            listener.Start();
+            try { listener.Start(); }
+            catch (SocketException) { listener = null; return false; }
             IsServer = IsClient = IsHost = IsListening = true;
             LocalClientId = 0;
             foreach (var inScene in Engine.objects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<NetworkObject>()).ToList())

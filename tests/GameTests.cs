@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using TMPro;
 using Unity.Netcode;
@@ -55,6 +57,14 @@ public class GameTests
     [Fact]
     public void HostingSpawnsThePlayerWithCameraAndStartupItems()
     {
+        var taken = new TcpListener(IPAddress.Any, 0);
+        taken.Start();
+        var launcher = Find<NetworkLauncher>("Launcher");
+        launcher.port = (ushort)((IPEndPoint)taken.LocalEndpoint).Port;
+        Play("click Host");
+        taken.Stop();
+        Assert.StartsWith("Failed to start host", Text("Status"));
+        Assert.True(launcher.hostButton.interactable && launcher.clientButton.interactable);
         Host();
         Assert.Equal("Started as Host on port 0", Text("Status"));
         Assert.Contains(Engine.Roots, o => o.name == "Tree");
