@@ -69,7 +69,11 @@ public class InventorySlot : MonoBehaviour, IDropHandler, IPointerClickHandler
 
         // Empties the slot when its count has reached zero, so no empty item object stays behind
         // after a pick-up.
-        if (slotData.quantity <= 0) ClearSlot();
+        if (slotData.quantity <= 0)
+        {
+            ClearSlot();
+            return true;
+        }
         return false;
     }
 
