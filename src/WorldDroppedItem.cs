@@ -43,7 +43,7 @@ public class WorldDroppedItem : NetworkBehaviour
 
     private void OnTriggerEnter2D(Collider2D collision)
     {
-        if (!IsServer) return;
+        if (!IsServer || !NetworkObject.IsSpawned) return;
 
         NetworkObject netObj = collision.GetComponent<NetworkObject>();
         if (netObj == null) return;
