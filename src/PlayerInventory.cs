@@ -41,7 +41,7 @@ public class PlayerInventory : NetworkBehaviour
                 return;
             }
         }
-        inventoryMainUI = InventoryManager.StoragePrefab;
+        inventoryMainUI = InventoryManager?.StoragePrefab;
 
         if (InventoryManager != null)
         {
