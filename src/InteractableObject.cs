@@ -52,9 +52,7 @@ public class InteractableObject : NetworkBehaviour, IInteractable
         {
             foreach (var dropItem in objectData.dropItems)
             {
-                var item = dropItem.item as WorldObjectSO;
-                var quantity = dropItem.amount;
-                DropItemServerRpc(item.objectID, quantity, transform.position);
+                DropItemServerRpc(dropItem.item.objectID, dropItem.amount, transform.position);
             }
         }
 
