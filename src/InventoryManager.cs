@@ -457,19 +457,14 @@ public class InventoryManager : MonoBehaviour
         }
         else // Swap
         {
-            // Current item in slot
-            InventoryItem itemInSlot = targetItemInSlot;
-
             if (targetItemInSlot.item.objectID != heldItem.item.objectID)
             {
-                itemInSlot = targetItemInSlot;
-
                 // Move slotItem to heldItem
                 Canvas targetCanvas = slot.GetComponentInParent<Canvas>();
                 // The slot's item is lifted to the canvas and follows the cursor, becoming the new
                 // held item.
-                itemInSlot.transform.SetParent(targetCanvas.transform);
-                itemInSlot.StartHold(slot);
+                targetItemInSlot.transform.SetParent(targetCanvas.transform);
+                targetItemInSlot.StartHold(slot);
 
                 Vector2 localPoint;
                 RectTransformUtility.ScreenPointToLocalPointInRectangle(
@@ -478,7 +473,7 @@ public class InventoryManager : MonoBehaviour
                     targetCanvas.worldCamera,
                     out localPoint
                 );
-                itemInSlot.GetComponent<RectTransform>().localPosition = localPoint;
+                targetItemInSlot.GetComponent<RectTransform>().localPosition = localPoint;
             }
 
             // Update target slot
@@ -489,7 +484,7 @@ public class InventoryManager : MonoBehaviour
             heldItem.transform.localPosition = Vector3.zero;
             heldItem.StopHold();
 
-            this.heldItem = itemInSlot;
+            this.heldItem = targetItemInSlot;
         }
         slot.slotData.itemData = heldItem.item;
         slot.slotData.quantity = heldItem.quantity;
