@@ -499,8 +499,8 @@ public class InventoryManager : MonoBehaviour
     void Spawn(ItemSO item, InventorySlot InventorySlot)
     {
         GameObject InventoryObject = Instantiate(InventoryItemPrefab, InventorySlot.transform);
-        InventoryItem managedInventory = InventoryObject.GetComponent<InventoryItem>();
-        managedInventory.InitialiseItem(item, this);
+        InventoryItem newItem = InventoryObject.GetComponent<InventoryItem>();
+        newItem.InitialiseItem(item, this);
     }
 
     public void ChangeSlot()
